@@ -258,9 +258,9 @@ public class interfaceManager : MonoBehaviour
         {
             generator.startValue = new Vector2(float.Parse(vectorXFiefd.text), float.Parse(vectorYFiefd.text));
         }
-        // The mantissa is parsed as an int, so a fractional mantissa such as the 0.5 written by
-        // ShowValues makes int.Parse throw. Non-numeric field text throws here too.
-        generator.tolerance = int.Parse(toleranceFiefd.text) * Mathf.Pow(10, int.Parse(tolerancePowerFiefd.text));
+        // The mantissa is parsed as a float, so a fractional mantissa such as the 0.5 written by
+        // ShowValues reads back. Non-numeric field text throws here.
+        generator.tolerance = float.Parse(toleranceFiefd.text) * Mathf.Pow(10, int.Parse(tolerancePowerFiefd.text));
         generator.nbIterations = int.Parse(nbIterFiefd.text);
         generator.qualityMultiplicator = qualitySlider.value;
         qualityLabel.text = $"{qualityLabelStart} {Mathf.RoundToInt(Screen.width * generator.qualityMultiplicator)} x {Mathf.RoundToInt(Screen.height * generator.qualityMultiplicator)}px";
@@ -521,10 +521,9 @@ public class interfaceManager : MonoBehaviour
                         foreach (string file in files)
                         {
                             filePrefabScript script = Instantiate(fileDisplayPrefab, fileDisplayParent).GetComponent<filePrefabScript>();
-                            // Only the part between the first and second dot is used, so "a.b.png"
-                            // yields "b".
+                            // The part after the last dot is used, so "a.b.png" yields "png".
                             if (file.Contains('.'))
-                                script.extention = file.Split('.')[1];
+                                script.extention = file.Split('.').Last();
                             else
                                 script.extention = "";
                             script.fileName = file.Substring(currentPath.Length);
