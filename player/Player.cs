@@ -17,9 +17,9 @@ using UnityEngine.UI;
 
 public static class Player
 {
-    public const float FrameTime = 1 / 60f;
-    /// <summary>When set, frames are paced at 60 a second of real time.</summary>
-    public static bool realTime;
+    const float FrameTime = 1 / 60f;
+    /// <summary>Set by Main: frames are paced at 60 a second of real time.</summary>
+    static bool realTime;
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static double nextFrame;
 
@@ -145,7 +145,7 @@ public static class Player
     }
 
     /// <summary>The screen as text: a line for each active element that shows something.</summary>
-    public static string Show()
+    static string Show()
     {
         var screen = new System.Text.StringBuilder();
         foreach (var element in Engine.Scene)
