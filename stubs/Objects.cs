@@ -26,8 +26,8 @@ namespace UnityEngine
                         foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                             field.SetValue(pair.Value, Remap(field.GetValue(pair.Key), copies));
             copy.transform.parent = parent;
-            foreach (var component in copies.Keys.OfType<Component>().ToList())
-                Engine.Added((Component)copies[component]);
+            foreach (var component in copies.Values.OfType<Component>())
+                Engine.Added(component);
             return copy;
         }
 
@@ -49,7 +49,7 @@ namespace UnityEngine
 
         static object Remap(object value, Dictionary<object, object> copies)
         {
-            if (value == null || value is string) return value;
+            if (value == null) return value;
             if (copies.TryGetValue(value, out var copy)) return copy;
             if (value is Array array)
             {
