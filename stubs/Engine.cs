@@ -60,7 +60,7 @@ namespace UnityEngine
                 if (Call(behaviour, "Start") is IEnumerator routine) StartCoroutine(behaviour, routine);
             }
             foreach (var behaviour in behaviours.ToList())
-                if (behaviour.started && !behaviour.gameObject.destroyed && behaviour.gameObject.activeInHierarchy)
+                if (behaviour.started && behaviour.gameObject.activeInHierarchy)
                     Call(behaviour, "Update");
             context.Drain();
             Resume(false);
