@@ -8,8 +8,8 @@ public class Fractal
     /// One shared instance per family, each keeping its own constant.
     /// </summary>
     public readonly static List<Fractal> fractals = new List<Fractal>{new Mandelbrot(), new Julia()};
-    public readonly string name = "Nom manquant";
-    public readonly string constantDescription = "Description manquante";
+    public virtual string name => "Nom manquant";
+    public virtual string constantDescription => "Description manquante";
     public Vector2 lastConstantValue;
     public Vector2 constant;
 

@@ -5,8 +5,8 @@ using Vector2 = UnityEngine.Vector2;
 
 public class Mandelbrot : Fractal
 {
-    public new readonly string name = "Mandelbrot";
-    public new readonly string constantDescription = "Valeur de 1<sup>er>/sup> élément de la suite (Z<sub>0</sub>)";
+    public override string name => "Mandelbrot";
+    public override string constantDescription => "Valeur de 1<sup>er</sup> élément de la suite (Z<sub>0</sub>)";
 
     public override int CalcPixel(Vector2 coord)
     {
@@ -29,8 +29,8 @@ public class Mandelbrot : Fractal
 
 public class Julia : Fractal
 {
-    public new readonly string name = "Julia";
-    public new readonly string constantDescription = "Valeur de la constante C:";
+    public override string name => "Julia";
+    public override string constantDescription => "Valeur de la constante C:";
 
     public override int CalcPixel(Vector2 coord)
     {

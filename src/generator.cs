@@ -135,6 +135,7 @@ public class generator : MonoBehaviour
 
         // Create texture
         currentTex = new Texture2D(textureSize.x, textureSize.y);
+        Texture2D texture = currentTex;
 
         // Caclulate pixels
         Color[][] colors;
@@ -143,8 +144,8 @@ public class generator : MonoBehaviour
             // once.
             colors = GenerateFractal(token);
         } else {
-            // The full render runs on a pool thread, and GenerateFractal reads the shared fields
-            // while it runs.
+            // The full render runs on a pool thread; GenerateFractal keeps its own size and
+            // borders, so a newer render that sets them does not change this one.
             colors = await Task.Run(() => GenerateFractal(token));
         }
 
@@ -175,17 +176,26 @@ public class generator : MonoBehaviour
             sortIndex += 2;
 
             if(fast){
-                // Fast previews expire after one second and are not kept in the stack, so
-                // deleteAllTextures leaves them alone.
+                // Fast previews expire after one second, with their sprite and texture, and are
+                // not kept in the stack, so deleteAllTextures leaves them alone.
                 Destroy(obj, 1);
+                Destroy(obj.GetComponent<SpriteRenderer>().sprite, 1);
+                Destroy(texture, 1);
             } else {
                 textures.Push(obj);
             }
+        } else if (texture != interfaceManager.IMInstance.toExport) {
+            // A cancelled render's texture is shown nowhere, unless the export preview holds it.
+            Destroy(texture);
         }
     }
 
     public void deleteAllTextures(){
         foreach(var tex in textures){
+            // The sprite and its texture go too, but for the texture the export preview shows.
+            Sprite sprite = tex.GetComponent<SpriteRenderer>().sprite;
+            if (sprite.texture != interfaceManager.IMInstance.toExport) Destroy(sprite.texture);
+            Destroy(sprite);
             Destroy(tex);
         }
         textures.Clear();
@@ -193,21 +203,23 @@ public class generator : MonoBehaviour
 
     
     public Color[][] GenerateFractal(CancellationToken token) {
+        Vector2Int size = textureSize;
+        Rect area = borders;
         // Create colors array
-        var colors = new Color[textureSize.x][];
+        var colors = new Color[size.x][];
         for (int i = 0; i < colors.Length; i++) {
-            colors[i] = new Color[textureSize.y];
+            colors[i] = new Color[size.y];
         }
 
-        for (int x = 0; x < textureSize.x; x++) {
-            for (int y = 0; y < textureSize.y; y++) {
-                float value = isJulia ? CalcPixelJulia(x, y) : CalcPixelMandelbrot(x, y);
+        for (int x = 0; x < size.x; x++) {
+            for (int y = 0; y < size.y; y++) {
+                float value = isJulia ? CalcPixelJulia(x, y, size, area) : CalcPixelMandelbrot(x, y, size, area);
 
                 Color color = colorRange.Evaluate(value / nbIterations);
                 colors[x][y] = color;
             }
             // Progress advances per column and is set to 1 both on finishing and on abort.
-            operationProgress = (float) x / (float) textureSize.x;
+            operationProgress = (float) x / (float) size.x;
 
             if (token.IsCancellationRequested) { // Abort if need
                 operationProgress = 1;
@@ -218,10 +230,10 @@ public class generator : MonoBehaviour
         return colors;
     }
 
-    private int CalcPixelMandelbrot(float x, float y) {
+    private int CalcPixelMandelbrot(float x, float y, Vector2Int size, Rect area) {
         // Divides by size minus 1 so the last pixel lands exactly on the max border; a size of 1
         // divides by zero.
-        var startPoint = new Vector2(x / (textureSize.x - 1) * borders.width + borders.min.x, y / (textureSize.y - 1) * borders.height + borders.min.y); // Get the relative position in borders
+        var startPoint = new Vector2(x / (size.x - 1) * area.width + area.min.x, y / (size.y - 1) * area.height + area.min.y); // Get the relative position in borders
 
         var value = startValue;
 
@@ -238,9 +250,9 @@ public class generator : MonoBehaviour
         return nbIterations - 1;
     }
 
-    private int CalcPixelJulia(float x, float y) {
+    private int CalcPixelJulia(float x, float y, Vector2Int size, Rect area) {
         // Divides by the full size, unlike Mandelbrot, so the max border is never reached.
-        var value = new Vector2(x / textureSize.x * borders.width + borders.min.x, y / textureSize.y * borders.height + borders.min.y); // Get the relative position in borders
+        var value = new Vector2(x / size.x * area.width + area.min.x, y / size.y * area.height + area.min.y); // Get the relative position in borders
         for (int i = 0; i < nbIterations; i++) { // Compute convergence
             value = new Vector2(value.x * value.x - value.y * value.y, 2 * value.x * value.y) + constant;
             var diff = value - startValue;

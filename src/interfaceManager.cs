@@ -104,6 +104,7 @@ public class interfaceManager : MonoBehaviour
     public Transform            gradientKeyParent;
     [SerializeField]
     Image                       gradientPreview;
+    Sprite                      gradientPreviewSprite;
 
     [SerializeField]
     GameObject                  colorMenu;
@@ -386,9 +387,10 @@ public class interfaceManager : MonoBehaviour
         {
             generator.cancelSource.Cancel();
         }
-        // A fresh token source is required, because a cancelled source cannot be reused.
+        // A fresh token source is required, because a cancelled source cannot be reused; its
+        // token lets the next render cancel this one.
         generator.cancelSource = new CancellationTokenSource();
-        generator.currentTask = generator.instantiateImageAsync(ogPixRect, false, exportRes);
+        generator.currentTask = generator.instantiateImageAsync(ogPixRect, false, exportRes, generator.cancelSource.Token);
         
         // The texture is taken right after the async render starts, so the preview fills in as the
         // render progresses.
@@ -715,7 +717,9 @@ public class interfaceManager : MonoBehaviour
             tex.SetPixel(i, 0, generator.colorRange.Evaluate((float)i / 100));
         }
         tex.Apply();
-        gradientPreview.sprite = Sprite.Create(tex, new Rect(0, 0, 100, 1), Vector2.one / 2);
+        // The previous preview is freed, so each update does not leave a sprite and texture behind.
+        if (gradientPreviewSprite != null) { Destroy(gradientPreviewSprite.texture); Destroy(gradientPreviewSprite); }
+        gradientPreview.sprite = gradientPreviewSprite = Sprite.Create(tex, new Rect(0, 0, 100, 1), Vector2.one / 2);
 
         if (!fast)
             generator.deleteAllTextures();

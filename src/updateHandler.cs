@@ -27,7 +27,8 @@ public class UpdateHandler : MonoBehaviour
         const string downloadCurentLocation = "https://raw.githubusercontent.com/Lannelor/fractalGenerator/main/Version.currentversion";
 
         // Download new version data
-        UnityWebRequest web = UnityWebRequest.Get(downloadCurentLocation);
+        // Disposed when the check ends, whatever its result, to free the request's buffers.
+        using UnityWebRequest web = UnityWebRequest.Get(downloadCurentLocation);
         yield return web.SendWebRequest();
 
         if (web.result == UnityWebRequest.Result.Success) {

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string HostSetting = "UNITY_WEB_REQUEST_HOST";
 
@@ -24,6 +24,9 @@ namespace UnityEngine.Networking
         UnityWebRequest(string url) { this.url = url; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+        /// <summary>Frees the engine's native buffers; the managed ones here need nothing.</summary>
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -67,8 +67,12 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys the object, with its children, coroutines and tweens, at the end of
-        /// the frame, or after <paramref name="t"/> seconds.</summary>
-        public static void Destroy(Object obj, float t = 0) => Engine.Destroy((GameObject)obj, t);
+        /// the frame, or after <paramref name="t"/> seconds. A texture or a sprite holds only
+        /// managed memory here, which the collector frees.</summary>
+        public static void Destroy(Object obj, float t = 0)
+        {
+            if (obj is GameObject gameObject) Engine.Destroy(gameObject, t);
+        }
     }
 
     public class GameObject : Object

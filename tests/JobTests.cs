@@ -158,11 +158,17 @@ public class JobTests
         var preview = Scene.Get<Image>("exportPreview").sprite.texture;
         Assert.Equal(new[] { 160, 90 }, new[] { preview.width, preview.height });
 
+        int sprites = FractalSprites;
         Scene.Run("call MainCamera SetResolutionPreset 4");
         Assert.Equal(new[] { "800", "450" }, new[] { Scene.Text("exportResX"), Scene.Text("exportResY") });
         Scene.Run("set exportResX 320", "call MainCamera SetExportResolution true");
         Assert.Equal(new[] { "320", "450" }, new[] { Scene.Text("exportResX"), Scene.Text("exportResY") });
         Assert.Equal(5, Scene.Get<TMPro.TMP_Dropdown>("exportResPreset").value);
+        // The 800 x 450 render still running when the size changed is cancelled: only the new one shows.
+        Scene.Rendered();
+        System.Threading.Thread.Sleep(200);
+        Scene.Frames(1);
+        Assert.Equal(sprites + 1, FractalSprites);
 
         Scene.Run("call MainCamera toggleExportMenu", "wait 0.5");
         Assert.False(Scene.Interface.exportMenuOpen);
@@ -274,5 +280,6 @@ public class JobTests
         Assert.Equal(1, mandelbrot.CalcPixel(new Vector2(2, 2)));
         Assert.Equal(19, julia.CalcPixel(new Vector2(0.5f, 0)));
         Assert.Equal(0, julia.CalcPixel(new Vector2(3, 0)));
+        Assert.Equal(new[] { "Mandelbrot", "Julia" }, Fractal.fractals.Select(f => f.name));
     }
 }
