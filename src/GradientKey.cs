@@ -107,11 +107,9 @@ public class GradientKey : MonoBehaviour
         Vector2 scaledRectSize = Vector2.Scale(parentTransform.rect.size, parentTransform.lossyScale);
         Rect parentRect = new Rect((Vector2)parentTransform.position - scaledRectSize * 0.5f, scaledRectSize);
 
-        float xMousePosition = Input.mousePosition.x;
-
         // Fraction across the parent: with the parent at x 100, 400 wide, and the mouse at 300,
         // time is 0.5. The clamp pins keys dragged past either end to 0 or 1.
-        time = (xMousePosition - parentRect.xMin) / parentRect.size.x;
+        time = (Input.mousePosition.x - parentRect.xMin) / parentRect.size.x;
         time = Mathf.Clamp(time, 0, 1);
 
         // Equal min and max anchors keep the key at time whatever the parent's width.

@@ -109,7 +109,7 @@ public class generator : MonoBehaviour
 
         // Gives the camera's world-space view. Example: 1920x1080 with size 5 gives about 17.78 by
         // 10.
-        var screenSize = new Vector2(((float) Screen.width) / (float) Screen.height * 2F * mainCamera.orthographicSize, mainCamera.orthographicSize * 2F);
+        var screenSize = new Vector2((float) Screen.width / Screen.height * 2F * mainCamera.orthographicSize, mainCamera.orthographicSize * 2F);
         Vector2 centerPos = mainCamera.gameObject.transform.position;
 
         cancelSource = new CancellationTokenSource();
@@ -215,11 +215,10 @@ public class generator : MonoBehaviour
             for (int y = 0; y < size.y; y++) {
                 float value = isJulia ? CalcPixelJulia(x, y, size, area) : CalcPixelMandelbrot(x, y, size, area);
 
-                Color color = colorRange.Evaluate(value / nbIterations);
-                colors[x][y] = color;
+                colors[x][y] = colorRange.Evaluate(value / nbIterations);
             }
             // Progress advances per column and is set to 1 both on finishing and on abort.
-            operationProgress = (float) x / (float) size.x;
+            operationProgress = (float) x / size.x;
 
             if (token.IsCancellationRequested) { // Abort if need
                 operationProgress = 1;

@@ -233,7 +233,7 @@ public class interfaceManager : MonoBehaviour
             // Finds the power of ten for large tolerances. With a tolerance of 500, pow ends at 3
             // and the mantissa field shows 0.5, so the mantissa is always below 1 after this
             // split.
-            for (float i = 10f; i <= 3.4028235e+37f && generator.tolerance > i; i *= 10)
+            for (float i = 10f; i <= float.MaxValue / 10 && generator.tolerance > i; i *= 10)
             {
                 pow++;
             }
