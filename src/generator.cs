@@ -191,12 +191,12 @@ public class generator : MonoBehaviour
     }
 
     public void deleteAllTextures(){
-        foreach(var tex in textures){
+        foreach(var obj in textures){
             // The sprite and its texture go too, but for the texture the export preview shows.
-            Sprite sprite = tex.GetComponent<SpriteRenderer>().sprite;
+            Sprite sprite = obj.GetComponent<SpriteRenderer>().sprite;
             if (sprite.texture != interfaceManager.IMInstance.toExport) Destroy(sprite.texture);
             Destroy(sprite);
-            Destroy(tex);
+            Destroy(obj);
         }
         textures.Clear();
     }

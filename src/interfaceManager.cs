@@ -380,8 +380,8 @@ public class interfaceManager : MonoBehaviour
         // The export keeps the camera's vertical extent and widens or narrows it to the export
         // aspect. With 1920x1080 and orthographicSize 1, the area is about 3.56 x 2 world units,
         // centred on the camera.
-        Vector2 ogSize = new Vector2((float)exportRes.x / exportRes.y * 2 * mainCam.orthographicSize, mainCam.orthographicSize * 2);
-        Rect  ogPixRect = new Rect((Vector2)mainCam.gameObject.transform.position - ogSize / 2, ogSize);
+        Vector2 areaSize = new Vector2((float)exportRes.x / exportRes.y * 2 * mainCam.orthographicSize, mainCam.orthographicSize * 2);
+        Rect  exportArea = new Rect((Vector2)mainCam.gameObject.transform.position - areaSize / 2, areaSize);
         
         if (generator.currentTask != null && !generator.currentTask.IsCompleted)
         {
@@ -390,7 +390,7 @@ public class interfaceManager : MonoBehaviour
         // A fresh token source is required, because a cancelled source cannot be reused; its
         // token lets the next render cancel this one.
         generator.cancelSource = new CancellationTokenSource();
-        generator.currentTask = generator.instantiateImageAsync(ogPixRect, false, exportRes, generator.cancelSource.Token);
+        generator.currentTask = generator.instantiateImageAsync(exportArea, false, exportRes, generator.cancelSource.Token);
         
         // The texture is taken right after the async render starts, so the preview fills in as the
         // render progresses.
@@ -808,18 +808,18 @@ public class interfaceManager : MonoBehaviour
         }
         foreach (Image item in applySaturation)
         {
-            Color.RGBToHSV(item.color, out float hue, out _, out float value);
-            item.color = Color.HSVToRGB(hue, currentGradientKey.saturation, value);
+            Color.RGBToHSV(item.color, out float h, out _, out float v);
+            item.color = Color.HSVToRGB(h, currentGradientKey.saturation, v);
         }
         foreach (Image item in applyBrightess)
         {
-            Color.RGBToHSV(item.color, out float h, out float sat, out _);
-            item.color = Color.HSVToRGB(h, sat, currentGradientKey.brightness);
+            Color.RGBToHSV(item.color, out float h, out float s, out _);
+            item.color = Color.HSVToRGB(h, s, currentGradientKey.brightness);
         }
         foreach (Image item in preventSaturation)
         {
-            Color.RGBToHSV(item.color, out float hu, out _, out float val);
-            item.color = Color.HSVToRGB(hu, 1, val);
+            Color.RGBToHSV(item.color, out float h, out _, out float v);
+            item.color = Color.HSVToRGB(h, 1, v);
         }
     }
     public void ApplyColorPreset(string color)

@@ -34,19 +34,19 @@ public class UpdateHandler : MonoBehaviour
         if (web.result == UnityWebRequest.Result.Success) {
             // Lines ending in ";\r\n" would not split, and int.Parse or the index would then
             // throw.
-            var revisedData = web.downloadHandler.text.Split(new string[] { ";\n" }, System.StringSplitOptions.None); // Split data
+            var versionData = web.downloadHandler.text.Split(new string[] { ";\n" }, System.StringSplitOptions.None); // Split data
 
             // Versions are compared by the integer ID only, never by name; an equal ID shows
             // nothing.
-            if(int.Parse(revisedData[1]) > versionID){  // If new version is newer
+            if(int.Parse(versionData[1]) > versionID){  // If new version is newer
                 infoWindow.SetActive(true);
                 // Alpha is reset before the fade so the window does not flash fully visible on its
                 // first frame.
                 infoWindow.GetComponent<CanvasGroup>().alpha = 0;
                 LeanTween.alphaCanvas(infoWindow.GetComponent<CanvasGroup>(), 1, 0.3F);
                 currentVersionNameText.text = "Version actuelle: " + versionName;
-                newVersionNameText.text = "Nouvelle version: " + revisedData[2];
-                descriptionText.text = revisedData[3];
+                newVersionNameText.text = "Nouvelle version: " + versionData[2];
+                descriptionText.text = versionData[3];
             } else {
                 infoWindow.SetActive(false);
             }
